@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BooksList : MonoBehaviour
+{
+    /// <summary>
+    /// Book names set in the inspector.
+    /// </summary>
+    public string[] booksList;
+}

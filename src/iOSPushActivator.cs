@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class iOSPushActivator : MonoBehaviour
+{
+	// Use this for initialization
+	void Start ()
+    {
+#if UNITY_IOS
+        NotificationServices.RegisterForNotifications(NotificationType.Alert | NotificationType.Badge |
+            NotificationType.Sound);
+#endif
+	}
+}
