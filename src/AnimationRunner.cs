@@ -10,7 +10,7 @@ public class AnimationRunner : MonoBehaviour
 
     public void RunAnimation()
     {
-        // The int overload of Random.Range excludes the max, so the delay is always 1 second.
+        // The int overload of Random.Range excludes the max, so the delay is 1 or 2 seconds.
         Invoke("StartRandomAnimation", Random.Range(1, 3));
     }
 

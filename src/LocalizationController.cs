@@ -121,8 +121,7 @@ public class LocalizationController : MonoBehaviour
 	void ActivateCurrentToggle()
 	{
         Debug.Log(LocalizationManager.CurrentLanguage);
-        // Only the Russian and English toggles are set here; for Hebrew and Czech both are turned
-        // off and the others are left as they are.
+        // The current language's toggle is turned on; the toggle group turns the others off.
         switch (LocalizationManager.CurrentLanguage)
         {
             case "Russian":
@@ -134,11 +133,13 @@ public class LocalizationController : MonoBehaviour
                 RUS.isOn = false;
                 break;
             case "Hebrew":
+                HEB.isOn = true;
                 RUS.isOn = false;
                 ENG.isOn = false;
                 break;
 
             case "Czech":
+                CZH.isOn = true;
                 RUS.isOn = false;
                 ENG.isOn = false;
                 break;
@@ -153,5 +154,13 @@ public class LocalizationController : MonoBehaviour
 
     public void ActivateCurrentBooks()
     {
+        foreach (BookInfo book in booksCollection)
+        {
+            LanguageSupport support = book.supportedLanguages;
+            book.gameObject.SetActive(LocalizationManager.CurrentLanguage == "Russian" && support.Ru
+                || LocalizationManager.CurrentLanguage == "English" && support.En
+                || LocalizationManager.CurrentLanguage == "Hebrew" && support.He
+                || LocalizationManager.CurrentLanguage == "Czech" && support.Cz);
+        }
     }
 }

@@ -16,12 +16,12 @@ public class LocalizationEnabler : MonoBehaviour {
 	/// Start this instance.
 	/// </summary>
 	void Start () {
-		// Nothing is applied at start; the object is shown or hidden only when a localize event
-		// fires.
+		// The current language is applied now and again on every localize event.
 		I2.Loc.LocalizationManager.OnLocalizeEvent += ()=>LocalizationWasChanged ();
         if (objectToDisable == null) {
             objectToDisable = gameObject;
         }
+        LocalizationWasChanged ();
 	}
 
 	/// <summary>

@@ -71,9 +71,7 @@ public class PhotoController : MonoBehaviour {
 	{
 		// ReadPixels must run after rendering finishes, or it reads an incomplete frame.
 		yield return new WaitForEndOfFrame();
-		// "hh" is a 12-hour clock, so morning and evening shots at the same time get the same
-		// name.
-		screenName = "ZalneTix_"+ System.DateTime.Now.ToString("yyyy_MM_dd_hh_mm_ss");
+		screenName = "ZalneTix_"+ System.DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss");
 		Rect screenArea = new Rect(0.0f, 0.0f, Screen.width, Screen.height);
 
         textureScreenShot = new Texture2D((int)screenArea.width, (int)screenArea.height, TextureFormat.RGB24, false);

@@ -77,11 +77,10 @@ public class SoundController : Singleton<SoundController>
     // Update is called once per frame
     void Update()
     {
-        // isPlayed stays true after the clip ends, so the next PlaySpeech pauses instead of
-        // replaying.
         if (!audioSource.isPlaying && isPlayed)
         {
             AudioListener.volume = CustomPlayerSettings.Instance.effectVolume;
+            isPlayed = false;
         }
     }
 }

@@ -474,8 +474,6 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
                     captureTransfrom.localScale = new Vector3(targetSize.x, targetSize.x, targetSize.x);
                 }
 
-                // Here yOffset shifts along world Z, while getInfo applies the same yOffset along
-                // Y.
                 captureTransfrom.position = new Vector3(this._transfrom.position.x + xOffset, this._transfrom.position.y, this._transfrom.position.z + yOffset);
                 captureTransfrom.rotation = new Quaternion(this._transfrom.rotation.x, this._transfrom.rotation.y, this._transfrom.rotation.z, this._transfrom.rotation.w);
             }
@@ -807,7 +805,7 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
                 transform.localScale = new Vector3(targetSize.x, targetSize.x, targetSize.x);
             }
 
-            transform.position = new Vector3(this._transfrom.position.x + xOffset, this._transfrom.position.y + yOffset, this._transfrom.position.z);
+            transform.position = new Vector3(this._transfrom.position.x + xOffset, this._transfrom.position.y, this._transfrom.position.z + yOffset);
             transform.rotation = new Quaternion(this._transfrom.rotation.x, this._transfrom.rotation.y, this._transfrom.rotation.z, this._transfrom.rotation.w);
         }
         Matrix4x4 tMtx = (Camera.main.worldToCameraMatrix * transform.localToWorldMatrix);
@@ -969,9 +967,9 @@ public class TargetPrefabsLoader: UnityEngine.Object
       }
       else 
       {
-        // Resources.Load returns null for an unknown path, and Instantiate of null throws, so the
-        // null check below is not reached then.
-        instance = (Instantiate(Resources.Load(path, typeof(GameObject))) as GameObject);
+        UnityEngine.Object loaded = Resources.Load(path, typeof(GameObject));
+        if (loaded != null)
+          instance = (Instantiate(loaded) as GameObject);
       }
       
       if (instance == null)

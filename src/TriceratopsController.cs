@@ -150,11 +150,9 @@ public class TriceratopsController : BaseSceneController
 
 		if (isLeft) 
 		{
-			// Lane moves are in local z but Translate works in the object's own space, so this
-			// relies on the rotation keeping local z aligned with that axis.
 			if (obj.transform.localPosition.z < destLeft) 
 			{
-				obj.transform.Translate (new Vector3 (0, 0, Time.deltaTime*speedSide));
+				obj.transform.localPosition += new Vector3 (0, 0, Time.deltaTime*speedSide);
 			} 
 			else 
 			{
@@ -171,7 +169,7 @@ public class TriceratopsController : BaseSceneController
 		{
 			if (obj.transform.localPosition.z > destRight) 
 			{
-				obj.transform.Translate (new Vector3 (0, 0, -Time.deltaTime*speedSide));
+				obj.transform.localPosition += new Vector3 (0, 0, -Time.deltaTime*speedSide);
 			} 
 			else 
 			{

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class LanguageStruct
+{
+    public string language;
+    public Sprite imageOfLanguage;
+}
