@@ -97,11 +97,12 @@ public static class LanguageScene
     static Toggle[] ToggleSet(string parent, LocalizationController controller, bool englishOn)
     {
         GameObject group = new GameObject(parent);
+        ToggleGroup toggleGroup = group.AddComponent<ToggleGroup>();
         Toggle[] set = ToggleNames.Select(n => Child(group, n).AddComponent<Toggle>()).ToArray();
         set[1].isOn = englishOn;
         foreach (Toggle toggle in set)
         {
-            toggle.onValueChanged.AddListener(on => { if (on) foreach (Toggle other in set) if (other != toggle) other.isOn = false; });
+            toggle.group = toggleGroup;
             toggle.onValueChanged.AddListener(on => controller.SetLanguage(toggle));
         }
         return set;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -7,6 +6,7 @@ using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
 using Vuforia;
+using S = Vuforia.TrackableBehaviour.Status;
 
 /// <summary>
 /// Job `page`: the AR camera looks down at a 29.7 x 21 page lying at PageAt; the camera frame's colours encode their
@@ -19,34 +19,28 @@ public static class PageScene
 
     public class World
     {
-        public Camera arCamera;
         public TargetDetector detector;
         public HelpController help;
         public ComponentGetter getter;
         public LookAtGameObject look;
         public CameraController freeCamera;
         public ScreenTransformGesture gesture;
-        public readonly Dictionary<string, Page> pages = new Dictionary<string, Page>();
+        public Page cat, bee, dog;
     }
 
     public class Page
     {
         public ImageTargetBehaviour target;
         public TargetBehaviour behaviour;
-        /// <summary>The page's scene once shown: it stays under the target, hidden or not, until the cache drops it.</summary>
+        /// <summary>The page's scene once shown: it stays under the target, shown or hidden, until the cache drops it.</summary>
         public GameObject Scene => target.transform.childCount > 0 ? target.transform.GetChild(0).gameObject : null;
-        public Texture Texture => Scene ? Scene.GetComponent<Renderer>().material.mainTexture : null;
+        public Texture Texture => Scene.GetComponent<Renderer>().material.mainTexture;
     }
 
-    /// <summary>Sets a field as the inspector would, private serialized ones included.</summary>
-    public static void Wire(object o, string field, object value) =>
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-
-    static GameObject Make(string name, Transform parent = null, string tag = null)
+    static GameObject Make(string name, Transform parent = null, string tag = "Untagged")
     {
-        GameObject go = new GameObject(name);
+        GameObject go = new GameObject(name) { tag = tag };
         if (parent != null) go.transform.SetParent(parent, false);
-        if (tag != null) go.tag = tag;
         return go;
     }
 
@@ -58,17 +52,14 @@ public static class PageScene
         World w = new World();
         float t = tilt * Mathf.Deg2Rad;
         Input.acceleration = new Vector3(0, -Mathf.Sin(t), -Mathf.Cos(t));
-
         GameObject cam = Make("ARCamera", null, "MainCamera");
         cam.transform.position = PageAt + new Vector3(0, distance * Mathf.Cos(t), -distance * Mathf.Sin(t));
         cam.transform.rotation = Quaternion.Euler(90 - tilt, 0, 0);
-        w.arCamera = cam.AddComponent<Camera>();
-
+        cam.AddComponent<Camera>();
         Texture2D frame = new Texture2D(320, 180);
         for (int y = 0; y < frame.height; y++)
             for (int x = 0; x < frame.width; x++)
                 frame.SetPixel(x, y, new Color((x + 0.5f) / frame.width, (y + 0.5f) / frame.height, 0.5f));
-        frame.Apply();
         GameObject plane = Make("BackgroundPlane", cam.transform);
         plane.transform.localScale = new Vector3(16, 1, 9);
         plane.AddComponent<MeshRenderer>().sharedMaterial = Mat("CameraFrame", frame);
@@ -115,17 +106,17 @@ public static class PageScene
         VS_VC_Cat_ARController catController = cat.AddComponent<VS_VC_Cat_ARController>();
         catController.anim = cat.AddComponent<Animator>();
         catController.UIObjectRect = (RectTransform)Make("CatUI", cat.transform).AddComponent(typeof(RectTransform));
-        GameObject bee = Prefab("Bee");
-        RalsaroTargetScene ralsaro = bee.AddComponent<RalsaroTargetScene>();
+        RalsaroTargetScene ralsaro = Prefab("Bee").AddComponent<RalsaroTargetScene>();
         ralsaro.colBockMaterials = new[] { Mat("BeeWings"), Mat("BeeBody") };
-        GameObject body = Make("Body", bee.transform);
+        GameObject body = Make("Body", ralsaro.transform);
         body.AddComponent<MeshRenderer>().sharedMaterials = ralsaro.colBockMaterials;
         body.AddComponent<SetRenderQueue>().texHolder = ralsaro;
         GameObject dog = Prefab("Dog");
         dog.AddComponent<DefaultTargetScene>();
         dog.AddComponent<BaseSceneController>();
-        foreach (string name in new[] { "Cat", "Bee", "Dog" })
-            w.pages[name] = AddPage(w, name, "Pages/" + name);
+        w.cat = AddPage(w, "Cat", "Pages/Cat");
+        w.bee = AddPage(w, "Bee", "Pages/Bee");
+        w.dog = AddPage(w, "Dog", "Pages/Dog");
         return w;
     }
 
@@ -138,7 +129,7 @@ public static class PageScene
         return p;
     }
 
-    /// <summary>A page target at PageAt under its own markers holder; the caller may still set where its prefab comes from.</summary>
+    /// <summary>A page target at PageAt under its own markers holder; the caller may then set where its prefab comes from.</summary>
     public static Page AddPage(World w, string name, string prefabPath)
     {
         GameObject holder = Make("Page" + name);
@@ -146,10 +137,9 @@ public static class PageScene
         GameObject go = Make(name, holder.transform);
         go.SetActive(false);
         go.transform.position = PageAt;
-        Page page = new Page { target = go.AddComponent<ImageTargetBehaviour>() };
+        Page page = new Page { target = go.AddComponent<ImageTargetBehaviour>(), behaviour = go.AddComponent<TargetBehaviour>() };
         page.target.SetSize(new Vector2(29.7f, 21f));
-        page.behaviour = go.AddComponent<TargetBehaviour>();
-        Wire(page.behaviour, "objectWithTargetDetector", w.detector.gameObject);
+        typeof(TargetBehaviour).GetField("objectWithTargetDetector", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page.behaviour, w.detector.gameObject);
         page.behaviour.prefabPath = prefabPath;
         page.behaviour.lookScript = w.look;
         go.SetActive(true);
@@ -157,6 +147,7 @@ public static class PageScene
     }
 
     static string F(float v) => v.ToString("0.##", CultureInfo.InvariantCulture);
+    static float Arg(string[] args, int i, float otherwise) => args.Length > i ? float.Parse(args[i], CultureInfo.InvariantCulture) : otherwise;
     static string On(GameObject g) => g == null ? "gone" : g.activeSelf ? "on" : "off";
 
     public static string State(World w, Page p) =>
@@ -179,77 +170,65 @@ public static class PageScene
 
     public static void Run(string[] args)
     {
-        float distance = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 40f;
-        float tilt = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : 0f;
         bool preview = args.Length > 2 && args[2] == "preview";
-        World w = Build(distance, tilt, preview);
-        Page cat = w.pages["Cat"], bee = w.pages["Bee"], dog = w.pages["Dog"];
+        World w = Build(Arg(args, 0, 40f), Arg(args, 1, 0f), preview);
+        Page cat = w.cat;
         Engine.Step();
-        Console.WriteLine($"page at {F(distance)}, device tilted {F(tilt)} deg, preview {(preview ? "on" : "off")}: {State(w, cat)}");
-        Console.WriteLine("Cat page tracked:");
-        cat.target.SetStatus(TrackableBehaviour.Status.TRACKED);
+        Console.WriteLine($"page at {F(Arg(args, 0, 40f))}, device tilted {F(Arg(args, 1, 0f))} deg, preview {preview}: {State(w, cat)}\nCat tracked:");
+        cat.target.SetStatus(S.TRACKED);
         if (!Scan(w, cat, 4f))
         {
-            Console.WriteLine("the page is not scanned yet: it is too small, not wholly on screen or the device is tilted");
+            Console.WriteLine("still scanning: the page is too small, not wholly on screen or the device is tilted");
             return;
         }
         Texture2D tex = (Texture2D)cat.Texture;
         string png = Path.Combine(Application.persistentDataPath, "page-capture.png");
         File.WriteAllBytes(png, tex.EncodeToPNG());
-        Console.WriteLine($"capture {tex.width}x{tex.height} written to {png}; its corners came from frame places (red, green):");
+        Console.Write($"capture {tex.width}x{tex.height} written to {png}; its corners came from these frame places (red, green):");
         foreach (var (x, y) in new[] { (0, 0), (tex.width - 1, 0), (tex.width - 1, tex.height - 1), (0, tex.height - 1) })
-            Console.WriteLine($"  ({x},{y}) -> ({F(tex.GetPixel(x, y).r)}, {F(tex.GetPixel(x, y).g)})");
-        VS_VC_Cat_ARController controller = cat.Scene.GetComponent<VS_VC_Cat_ARController>();
-        Console.WriteLine($"scene {cat.Scene.name} under {cat.Scene.transform.parent.name}, material {cat.Scene.GetComponent<Renderer>().material.name}, " +
-            $"animation {(controller.anim.enabled ? "on" : "off")}, CatUI {On(controller.UIObjectRect.gameObject)} under {controller.UIObjectRect.parent.name}");
+            Console.Write($" ({F(tex.GetPixel(x, y).r)}, {F(tex.GetPixel(x, y).g)})");
+        VS_VC_Cat_ARController c = cat.Scene.GetComponent<VS_VC_Cat_ARController>();
+        Func<string> catState = () => $"animation {(c.anim.enabled ? "on" : "off")}, CatUI {On(c.UIObjectRect ? c.UIObjectRect.gameObject : null)}";
+        Console.WriteLine($"\nscene {cat.Scene.name} under {cat.Scene.transform.parent.name}, material {cat.Scene.GetComponent<Renderer>().material.name}, " +
+            $"{catState()} under {c.UIObjectRect.parent.name}");
         if (preview) { FreeLook(w, cat, args); return; }
 
-        Console.WriteLine("lost:");
-        cat.target.SetStatus(TrackableBehaviour.Status.NOT_FOUND);
+        cat.target.SetStatus(S.NOT_FOUND);
         Engine.Step();
-        Console.WriteLine($"  {State(w, cat)}, animation {(controller.anim.enabled ? "on" : "off")}, CatUI {On(controller.UIObjectRect.gameObject)}");
-        Engine.Run(1f);
-        Console.WriteLine("found again after 1 s:");
-        cat.target.SetStatus(TrackableBehaviour.Status.TRACKED);
-        Scan(w, cat, 1f);
-        Console.WriteLine($"  same texture: {cat.Texture == tex}");
-        cat.target.SetStatus(TrackableBehaviour.Status.NOT_FOUND);
-        Engine.Run(4f);
-        Console.WriteLine("lost again, found after 4 s:");
-        cat.target.SetStatus(TrackableBehaviour.Status.TRACKED);
-        Scan(w, cat, 3f);
-        Console.WriteLine($"  same texture: {cat.Texture == tex}");
-        Console.WriteLine("paused:");
+        Console.WriteLine($"lost: {State(w, cat)}, {catState()}");
+        foreach (float after in new[] { 1f, 4f })
+        {
+            Engine.Run(after);
+            Console.WriteLine($"found again after {after} s:");
+            cat.target.SetStatus(S.TRACKED);
+            Scan(w, cat, 3f);
+            Console.WriteLine($"  same texture: {cat.Texture == tex}");
+            if (after == 1f) cat.target.SetStatus(S.NOT_FOUND);
+        }
         Engine.Pause(true);
         Engine.Step();
-        Console.WriteLine($"  {State(w, cat)}, cancel button {On(w.getter.btnCancel.gameObject)}");
+        Console.WriteLine($"paused: {State(w, cat)}, cancel button {On(w.getter.btnCancel.gameObject)}\nresumed:");
         Engine.Pause(false);
-        Console.WriteLine("resumed:");
         Scan(w, cat, 3f);
-        cat.target.SetStatus(TrackableBehaviour.Status.NOT_FOUND);
-        foreach (Page p in new[] { bee, dog })
+        cat.target.SetStatus(S.NOT_FOUND);
+        foreach (Page p in new[] { w.bee, w.dog })
         {
-            Console.WriteLine($"{p.target.name} page tracked:");
-            p.target.SetStatus(TrackableBehaviour.Status.TRACKED);
+            Console.WriteLine($"{p.target.name} tracked:");
+            p.target.SetStatus(S.TRACKED);
             Scan(w, p, 3f, false);
-            Console.WriteLine($"  {State(w, p)}");
-            p.target.SetStatus(TrackableBehaviour.Status.NOT_FOUND);
+            p.target.SetStatus(S.NOT_FOUND);
             Engine.Step();
         }
-        Material[] wings = bee.Scene.GetComponent<RalsaroTargetScene>().colBockMaterials;
-        Material[] own = bee.Scene.transform.GetChild(0).GetComponent<Renderer>().materials;
-        Console.WriteLine($"Bee materials' texture: {wings[0].mainTexture?.width}x{wings[0].mainTexture?.height}; its body's own copies: queue {own[0].renderQueue}, " +
-            $"same texture {own[1].mainTexture == wings[1].mainTexture}");
-        Console.WriteLine($"Cat scene {On(cat.Scene)}, CatUI {On(controller.UIObjectRect ? controller.UIObjectRect.gameObject : null)}");
+        Material[] shared = w.bee.Scene.GetComponent<RalsaroTargetScene>().colBockMaterials;
+        Material[] own = w.bee.Scene.transform.GetChild(0).GetComponent<Renderer>().materials;
+        Console.WriteLine($"Bee materials' texture {shared[0].mainTexture.width}x{shared[0].mainTexture.height}; its body's own copies: queues {own[0].renderQueue}/{own[1].renderQueue}, " +
+            $"same texture {own[1].mainTexture == shared[1].mainTexture}\nCat scene {On(cat.Scene)}, {catState()}");
     }
 
     static void FreeLook(World w, Page cat, string[] args)
     {
-        float dragX = args.Length > 3 ? float.Parse(args[3], CultureInfo.InvariantCulture) : 60f;
-        float dragY = args.Length > 4 ? float.Parse(args[4], CultureInfo.InvariantCulture) : -40f;
-        float pinch = args.Length > 5 ? float.Parse(args[5], CultureInfo.InvariantCulture) : 1.05f;
         Console.WriteLine("lost in preview:");
-        cat.target.SetStatus(TrackableBehaviour.Status.NOT_FOUND);
+        cat.target.SetStatus(S.NOT_FOUND);
         Transform pivot = w.look.transform, camera = w.freeCamera.transform;
         for (int i = 1; !w.look.isFinish && i < 600; i++)
         {
@@ -259,21 +238,21 @@ public static class PageScene
                 Console.WriteLine($"  f{Engine.Frame}: pivot {pivot.position}, camera {camera.localPosition}, scene {On(cat.Scene)}, " +
                     $"cancel {On(w.getter.btnCancel.gameObject)}, CameraController {(w.freeCamera.enabled ? "on" : "off")}{(w.look.isFinish ? ", glide finished" : "")}");
         }
-        Console.WriteLine($"drag ({F(dragX)}, {F(dragY)}):");
-        w.gesture.Feed(1, new Vector2(dragX, dragY));
+        Vector2 drag = new Vector2(Arg(args, 3, 60f), Arg(args, 4, -40f));
+        Console.WriteLine($"drag {drag}:");
+        w.gesture.Feed(1, drag);
         for (int i = 0; i < 30; i++)
         {
             Engine.Step();
-            if (i % 5 == 0 || i == 29) Console.WriteLine($"  pivot rotation {pivot.eulerAngles}, speeds ({F(w.freeCamera.orbitSpeedX)}, {F(w.freeCamera.orbitSpeedY)})");
+            if (i % 5 == 0) Console.WriteLine($"  pivot rotation {pivot.eulerAngles}, speeds ({F(w.freeCamera.orbitSpeedX)}, {F(w.freeCamera.orbitSpeedY)})");
         }
-        Console.WriteLine($"pinch x{F(pinch)}:");
+        float pinch = Arg(args, 5, 1.05f);
         w.gesture.Feed(2, Vector2.zero, pinch);
         Engine.Step();
-        Console.WriteLine($"  dist {F(w.freeCamera.dist)}, camera {camera.localPosition}");
+        Console.WriteLine($"pinch x{F(pinch)}: dist {F(w.freeCamera.dist)}, camera {camera.localPosition}");
         Screen.orientation = ScreenOrientation.Portrait;
         Engine.Step();
-        Console.WriteLine($"screen turned to portrait: dist {F(w.freeCamera.dist)}, camera {camera.localPosition}");
-        Console.WriteLine("cancel clicked:");
+        Console.WriteLine($"screen turned to portrait: dist {F(w.freeCamera.dist)}, camera {camera.localPosition}\ncancel clicked:");
         w.getter.btnCancel.onClick.Invoke();
         Engine.Step();
         Console.WriteLine($"  {State(w, cat)}, cancel {On(w.getter.btnCancel.gameObject)}, listeners {w.getter.btnCancel.onClick.ListenerCount}");

@@ -31,7 +31,7 @@ public static class SurveyScene
         public string State()
         {
             return "button " + (surveyButton.activeSelf ? "shown" : "hidden")
-                + (survey.resultLayer.activeSelf ? " | result: loading " + survey.loadingInfo.activeSelf + ", success "
+                + (!window.activeSelf ? " | window closed" : survey.resultLayer.activeSelf ? " | result: loading " + survey.loadingInfo.activeSelf + ", success "
                     + survey.successInfo.activeSelf + ", error " + survey.errorInfo.activeSelf : " | no result")
                 + " | IsSurveyComplete " + SPlayerPrefs.GetInt("IsSurveyComplete", -1);
         }
@@ -66,6 +66,7 @@ public static class SurveyScene
         s.errorInfo = Child<Text>(s.resultLayer, "Error").gameObject;
         w.yes = Child<Toggle>(w.window, "YesToggle");
         w.yes.isOn = true;
+        s.yesToogle = w.yes;
         w.send = Child<Button>(w.window, "Send");
         w.send.onClick.AddListener(s.SendSurvey);
         open.onClick.AddListener(() => { w.window.SetActive(true); s.PrepareToOpenSurvey(); });

@@ -26,12 +26,8 @@ public static class UiScene
         var fx = go.AddComponent<OpenEffect_Scale>();
         fx.asToOpen = go.AddComponent<AudioSource>();
         fx.asToOpen.clip = AudioClip.Create("open", 0.5f);
-        fx.scaleOpenValue = 1f;
-        fx.openDuration = 0.3f;
-        fx.openEase = Ease.OutBack;
-        fx.scaleCloseValue = 0f;
-        fx.closeDuration = 0.2f;
-        fx.closeEase = Ease.InQuad;
+        fx.scaleOpenValue = 1f; fx.openDuration = 0.3f; fx.openEase = Ease.OutBack;
+        fx.scaleCloseValue = 0f; fx.closeDuration = 0.2f; fx.closeEase = Ease.InQuad;
         return fx;
     }
 
@@ -40,9 +36,7 @@ public static class UiScene
         var go = new GameObject("Label");
         go.AddComponent<RectTransform>();
         Text t = go.AddComponent<Text>();
-        t.text = text;
-        t.fontSize = 20;
-        t.alignment = alignment;
+        t.text = text; t.fontSize = 20; t.alignment = alignment;
         go.AddComponent<LetterSpacing>().spacing = spacing;
         return t;
     }
@@ -73,8 +67,7 @@ public static class UiScene
 
     static Sprite NamedSprite(string name)
     {
-        var tex = new Texture2D(1, 1) { name = name };
-        return Sprite.Create(tex, new Rect(0, 0, 1, 1), Vector2.zero);
+        return Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), Vector2.zero);
     }
 
     /// <summary>Two buttons with the man background and a switcher, started in the given scene.</summary>
@@ -123,19 +116,13 @@ public static class UiScene
         return (delay, State(r));
     }
 
-    public static string Fps() { return GUI.labels.Count == 0 ? "(none)" : GUI.labels[0].text; }
-
-    static string Scale(Transform t) { return t.localScale.x.ToString("0.000"); }
-
     static void Tween(OpenEffect_Scale fx, int frames)
     {
-        var sb = new List<string>();
-        for (int i = 0; i < frames; i++)
+        Console.WriteLine("    " + string.Join(" ", Enumerable.Range(0, frames).Select(_ =>
         {
             Engine.Step(Dt);
-            sb.Add(Scale(fx.transform));
-        }
-        Console.WriteLine("    " + string.Join(" ", sb));
+            return fx.transform.localScale.x.ToString("0.000");
+        })));
     }
 
     public static void Run(string[] args)
@@ -169,11 +156,10 @@ public static class UiScene
         }
 
         var acc = new GameObject("Accordion").AddComponent<Accordion>();
-        Console.WriteLine("Accordion: " + acc.transition + " " + acc.transitionDuration + " s, with " +
-            string.Join(", ", new[] { typeof(VerticalLayoutGroup), typeof(ContentSizeFitter), typeof(ToggleGroup) }.Where(t => acc.GetComponent(t) != null).Select(t => t.Name)));
+        Console.Write("Accordion: " + acc.transition + " " + acc.transitionDuration + " s");
         acc.transition = Accordion.Transition.Tween;
         acc.transitionDuration = 0.5f;
-        Console.WriteLine("  set: " + acc.transition + " " + acc.transitionDuration + " s");
+        Console.WriteLine(", set: " + acc.transition + " " + acc.transitionDuration + " s");
 
         var pages = new GameObject("Pages");
         HorizontalScrollSnap snap = pages.AddComponent<HorizontalScrollSnap>();
@@ -200,17 +186,15 @@ public static class UiScene
         Engine.Run(3f, Dt);
         Console.WriteLine("\n  run again while in " + first + ": still " + State(busy) + " after 3 s");
 
-        var animGo = new GameObject("Animated");
-        Animator animator = animGo.AddComponent<Animator>();
-        var disabler = animGo.AddComponent<AnimatorDisabler>();
+        var thing = new GameObject("Button");
+        Animator animator = thing.AddComponent<Animator>();
+        var disabler = thing.AddComponent<AnimatorDisabler>();
+        AudioSource click = thing.AddComponent<AudioSource>();
+        var player = thing.AddComponent<ButtonClickPlayer>();
+        player.clickSound = AudioClip.Create("click", 0.1f);
         Engine.Step(Dt);
         disabler.DisableAnimator();
         Console.WriteLine("AnimatorDisabler: animator enabled " + animator.enabled);
-
-        var buttonGo = new GameObject("Button");
-        AudioSource click = buttonGo.AddComponent<AudioSource>();
-        var player = buttonGo.AddComponent<ButtonClickPlayer>();
-        player.clickSound = AudioClip.Create("click", 0.1f);
         player.PlayClickSound();
         player.PlayClickSound();
         Console.WriteLine("ButtonClickPlayer, two clicks: one-shots [" + string.Join(", ", click.playedOneShots.Select(c => c.name)) + "], source playing " + click.isPlaying);
@@ -223,18 +207,17 @@ public static class UiScene
         for (int i = 1; i <= 60; i++)
         {
             Engine.Step(frameTime);
-            if (i == 1 || i % 15 == 0) Console.Write(" " + i + ": " + Fps() + ";");
+            if (i == 1 || i % 15 == 0) Console.Write(" " + i + ": " + GUI.labels[0].text + ";");
         }
         GUIStyle style = GUI.labels[0].style;
         Rect r = GUI.labels[0].position;
         Console.WriteLine("\n  label at (" + r.x + ", " + r.y + ") " + r.width + "x" + r.height + ", font " + style.fontSize + ", " + style.alignment + ", colour " + style.normal.textColor);
         Time.timeScale = 0.5f;
-        Engine.Run(60 * frameTime, frameTime);
+        Engine.Run(30 * frameTime, frameTime);
         Time.timeScale = 1f;
-        Console.WriteLine("  60 frames at timeScale 0.5: " + Fps());
+        Console.WriteLine("  60 frames at timeScale 0.5: " + GUI.labels[0].text);
 
-        var camGo = new GameObject("ARCamera");
-        var webcam = camGo.AddComponent<WebCamSetUP>();
+        var webcam = new GameObject("ARCamera").AddComponent<WebCamSetUP>();
         var format = Vuforia.Image.PIXEL_FORMAT.UNKNOWN_FORMAT;
         Console.Write("WebCamSetUP: before a frame GetFormat " + webcam.GetFormat(ref format) + ", focus " + CameraDevice.Instance.CurrentFocusMode);
         Engine.Step(Dt);

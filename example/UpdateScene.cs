@@ -83,8 +83,8 @@ public static class UpdateScene
         Console.WriteLine("Later button " + (w.later.gameObject.activeInHierarchy ? "shown" : "hidden") + ", clicked");
         w.later.onClick.Invoke();
         Console.WriteLine("Later: " + w.State());
+        Console.WriteLine("UpdateApplication clicked");
         w.update.onClick.Invoke();
-        Console.WriteLine("UpdateApplication opened " + string.Join(", ", Application.openedURLs));
         Engine.Quit();
     }
 }

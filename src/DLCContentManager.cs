@@ -51,9 +51,7 @@ public class DLCContentManager : Singleton<DLCContentManager>
 		while(!AssetBundleManager.AssetBundleManifestObject && !AssetBundleManager.IsManifestDontLoaded)
 			yield return null;
 
-		// A broken cache file is dropped by the download, which then ends with an empty bundle:
-		// the second pass fetches the bundle from the server.
-		for(int pass = 0; pass < 2 && !IsBundleLoadedInMemory(bundleName); pass++)
+		if(!IsBundleLoadedInMemory(bundleName))
 		{
 			string url = Singleton<DLCInitialization>.Instance.baseURLServer + Utility.GetPlatformName() + "/" + bundleName;
 			AssetBundleDownloadFromHTTP download = new AssetBundleDownloadFromHTTP(bundleName, new HTTPRequest(new Uri(url)), true, true, isStreamingLoading, true);
@@ -65,8 +63,6 @@ public class DLCContentManager : Singleton<DLCContentManager>
 			}
 			downloadProgress = download.GetProgress();
 			AssetBundleManager.AddDownloaded(download);
-			if(download.assetBundle == null)
-				break;
 		}
 
 		AssetBundleLoadAssetOperationFull operation = new AssetBundleLoadAssetOperationFull(bundleName, objectName, typeof(T));

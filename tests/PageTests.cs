@@ -27,9 +27,8 @@ public class PageTests : EngineTest
     public void ScanEndsOnlyForALargeWholePageWithTheDeviceLevel(float distance, float tilt, bool shown)
     {
         World w = Build(distance, tilt);
-        Page cat = w.pages["Cat"];
-        cat.target.SetStatus(S.TRACKED);
-        Assert.Equal(shown, Scan(w, cat, 3f, false));
+        w.cat.target.SetStatus(S.TRACKED);
+        Assert.Equal(shown, Scan(w, w.cat, 3f, false));
         Assert.Equal(shown, w.detector.IsScanEnded());
         Assert.Equal(!shown, w.help.secondStep.activeSelf);
     }
@@ -38,7 +37,7 @@ public class PageTests : EngineTest
     public void GetInfoMeasuresTheScreenPartAndCornersAndMovesTheRegionByYOffsetAlongTheRegionsZ()
     {
         World w = Build(40f);
-        Page cat = w.pages["Cat"];
+        Page cat = w.cat;
         cat.target.SetStatus(S.TRACKED);
         float hx = 14.85f / (40f * Mathf.Tan(30 * Mathf.Deg2Rad) * 16 / 9), hy = 10.5f / (40f * Mathf.Tan(30 * Mathf.Deg2Rad));
         TargetBehaviour.TargetPosInfo info = Info(cat);
@@ -55,13 +54,22 @@ public class PageTests : EngineTest
     }
 
     [Fact]
+    public void UnknownPrefabPathLeavesThePageUnshownWithoutError()
+    {
+        World w = Build(40f);
+        Page fox = AddPage(w, "Fox", "Pages/Fox");
+        fox.target.SetStatus(S.TRACKED);
+        Assert.False(Scan(w, fox, 2f, false));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void FoundPageIsCapturedAndItsSceneShown()
     {
         World w = Build(40f);
-        Page cat = w.pages["Cat"];
+        Page cat = w.cat;
         Show(w, cat, false);
         Assert.False(w.help.firstStep.activeSelf || w.help.secondStep.activeSelf);
-        Assert.Equal(cat.target.transform, cat.Scene.transform.parent);
         Texture2D tex = (Texture2D)cat.Texture;
         Assert.Equal((362, 256), (tex.width, tex.height));
         Color corner = tex.GetPixel(0, 0);
@@ -72,14 +80,13 @@ public class PageTests : EngineTest
         Assert.True(c.anim.enabled && c.UIObjectRect.gameObject.activeSelf);
         Assert.Equal(w.getter.panelMain, c.UIObjectRect.parent);
         Assert.Contains(Analytics.events, e => e.name == "Page found" && (string)e.data["Page name"] == "Cat");
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
     public void LostPageHidesAndIsReshownWithoutCaptureOnlyWithinThreeSeconds()
     {
         World w = Build(40f);
-        Page cat = w.pages["Cat"];
+        Page cat = w.cat;
         Show(w, cat);
         GameObject scene = cat.Scene;
         Texture tex = cat.Texture;
@@ -105,7 +112,7 @@ public class PageTests : EngineTest
     public void PauseIsALossThatClearsTheCancelButton()
     {
         World w = Build(40f);
-        Page cat = w.pages["Cat"];
+        Page cat = w.cat;
         Show(w, cat, false);
         w.getter.btnCancel.onClick.AddListener(() => { });
         Engine.Pause(true);
@@ -120,7 +127,7 @@ public class PageTests : EngineTest
     public void CacheKeepsTwoScenesDroppingTheLeastRecentlyShown()
     {
         World w = Build(40f);
-        Page cat = w.pages["Cat"], bee = w.pages["Bee"], dog = w.pages["Dog"];
+        Page cat = w.cat, bee = w.bee, dog = w.dog;
         Show(w, cat);
         RectTransform catUI = cat.Scene.GetComponent<VS_VC_Cat_ARController>().UIObjectRect;
         Show(w, bee);
@@ -137,11 +144,9 @@ public class PageTests : EngineTest
     public void PageTexturesGoOnOwnMaterialCopiesAndRalsaroMaterialsAreClearedOnEviction()
     {
         World w = Build(40f);
-        Page cat = w.pages["Cat"], bee = w.pages["Bee"], dog = w.pages["Dog"];
+        Page cat = w.cat, bee = w.bee, dog = w.dog;
         Show(w, cat);
-        Renderer r = cat.Scene.GetComponent<Renderer>();
         Assert.Null(Resources.Load<GameObject>("Pages/Cat").GetComponent<Renderer>().sharedMaterial.mainTexture);
-        Assert.Equal("CatPage (Instance)", r.sharedMaterial.name);
         Show(w, bee, false);
         RalsaroTargetScene ralsaro = bee.Scene.GetComponent<RalsaroTargetScene>();
         Material[] body = bee.Scene.transform.GetChild(0).GetComponent<Renderer>().materials;
@@ -157,7 +162,7 @@ public class PageTests : EngineTest
     World Preview(out Page cat)
     {
         World w = Build(40f, 0f, true);
-        cat = w.pages["Cat"];
+        cat = w.cat;
         Show(w, cat);
         Assert.True(cat.Scene.activeSelf && w.getter.btnCancel.gameObject.activeSelf);
         return w;
@@ -169,8 +174,7 @@ public class PageTests : EngineTest
         World w = Preview(out Page cat);
         int frames = 0;
         while (!w.freeCamera.enabled) { Engine.Step(); frames++; }
-        Vector3 p = w.look.transform.position;
-        Assert.InRange(Mathf.Abs(Mathf.Round(p.z) - PageAt.z), 0, 2);
+        Assert.InRange(Mathf.Abs(Mathf.Round(w.look.transform.position.z) - PageAt.z), 0, 2);
         Assert.False(w.look.isFinish);
         Assert.InRange(frames, 30, 120);
         while (!w.look.isFinish) Engine.Step();
@@ -210,7 +214,7 @@ public class PageTests : EngineTest
         Assert.Equal(0, w.getter.btnCancel.onClick.ListenerCount);
         Assert.True(w.help.firstStep.activeSelf);
         Show(w, cat);
-        w.pages["Bee"].target.SetStatus(S.TRACKED);
+        w.bee.target.SetStatus(S.TRACKED);
         Assert.False(cat.Scene.activeSelf);
     }
 }

@@ -207,6 +207,7 @@ namespace AssetBundles
                     m_IsLoadFromCache = false;
                     m_LoadingComplete = false;
                     m_HTTPRequest.Send();
+                    return;
                 }
             }
             else

@@ -53,7 +53,6 @@ namespace BestHTTP
         public int StreamFragmentSize = 4096;
         public HTTPRequestStates State { get; private set; }
         public HTTPResponse Response { get; private set; }
-        public Exception Exception { get; private set; }
 
         /// <summary>The fields are sent as a url-encoded form.</summary>
         public void AddField(string name, string value)
@@ -76,7 +75,6 @@ namespace BestHTTP
             State = HTTPRequestStates.Queued;
             HTTPManager.running.Add(this);
             Response = null;
-            Exception = null;
 
             var message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, Uri);
             message.Headers.ConnectionClose = !isKeepAlive;
@@ -171,7 +169,6 @@ namespace BestHTTP
         void End(HTTPRequestStates state, HTTPResponse response, Exception e)
         {
             Response = response;
-            Exception = e;
             State = state;
             HTTPManager.running.Remove(this);
             HTTPManager.Log(state + " " + Uri + (response != null ? " " + response.StatusCode + " " + response.Message : " " + e.Message));

@@ -1,7 +1,6 @@
 // Stands in for the engine's rendering objects: textures with pixels (and PNG encoding), render textures,
 // materials, renderers with their own material copies, cameras with their matrices, lights. Nothing is drawn:
 // a camera's Render copies its parent's renderer texture into its target texture.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -19,7 +18,7 @@ namespace UnityEngine
     public partial class Texture2D : Texture
     {
         Color[] pixels;
-        public TextureFormat format { get; private set; }
+        readonly TextureFormat format;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, false) { }
 
@@ -41,9 +40,7 @@ namespace UnityEngine
             return Color.Lerp(Color.Lerp(GetPixel(x, y), GetPixel(x + 1, y), tx), Color.Lerp(GetPixel(x, y + 1), GetPixel(x + 1, y + 1), tx), ty);
         }
 
-        public Color[] GetPixels() => (Color[])pixels.Clone();
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, pixels.Length);
 
         /// <summary>The pixels would go to the graphics card; here they are already where everything reads them.</summary>
         public void Apply() { }
@@ -98,13 +95,12 @@ namespace UnityEngine
     {
         /// <summary>Filled by Camera.Render; null until the texture is created.</summary>
         internal Color[] pixels;
-        public int depth;
 
         static RenderTexture() { Engine.Resetting += () => active = null; }
 
         public static RenderTexture active { get; set; }
 
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 
         /// <summary>What Texture2D.ReadPixels reads while this texture is active; black outside or before it is created.</summary>
         internal Color GetPixel(int x, int y) => pixels != null && x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.black;
@@ -181,7 +177,6 @@ namespace UnityEngine
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public float orthographicSize = 5f;
-        public bool orthographic;
         public RenderTexture targetTexture;
 
         /// <summary>Width over height; the screen's until set.</summary>

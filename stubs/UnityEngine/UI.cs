@@ -96,8 +96,20 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
         private bool value;
+        private ToggleGroup toggleGroup;
 
-        /// <summary>Raises onValueChanged when the value changes.</summary>
+        public ToggleGroup group
+        {
+            get { return toggleGroup; }
+            set
+            {
+                if (toggleGroup != null) toggleGroup.toggles.Remove(this);
+                toggleGroup = value;
+                if (value != null) value.toggles.Add(this);
+            }
+        }
+
+        /// <summary>Raises onValueChanged when the value changes; turning one on turns the others of its group off.</summary>
         public bool isOn
         {
             get { return value; }
@@ -105,6 +117,9 @@ namespace UnityEngine.UI
             {
                 if (this.value == value) return;
                 this.value = value;
+                if (value && toggleGroup != null)
+                    foreach (Toggle other in toggleGroup.toggles.ToArray())
+                        if (other != this) other.isOn = false;
                 onValueChanged.Invoke(value);
             }
         }
@@ -167,7 +182,10 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : UIBehaviour { }
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
+    }
     public class VerticalLayoutGroup : UIBehaviour { }
     public class ContentSizeFitter : UIBehaviour { }
 }

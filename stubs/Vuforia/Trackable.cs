@@ -22,8 +22,6 @@ namespace Vuforia
             if (!handlers.Contains(handler)) handlers.Add(handler);
         }
 
-        public bool UnregisterTrackableEventHandler(ITrackableEventHandler handler) => handlers.Remove(handler);
-
         /// <summary>Host: the tracker reports a new status; ignored while the object tracker is stopped.</summary>
         public bool SetStatus(Status status)
         {
