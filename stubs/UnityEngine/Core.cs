@@ -118,7 +118,6 @@ namespace UnityEngine
             foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                if (f.IsNotSerialized) continue;
                 if (e.TryGetProperty(f.Name, out JsonElement value)) f.SetValue(obj, Read(value, f.FieldType));
             }
             return obj;
