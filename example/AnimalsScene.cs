@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using static Program;
 
 /// <summary>
 /// The animal cards: each card is found, runs one action (its animation events switch the trail or
@@ -82,13 +83,6 @@ public static class AnimalsScene
             Wire(card.controller, "trailObject", card.trail);
         }
         return card;
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
     }
 
     static void Wire(object target, string field, object value)

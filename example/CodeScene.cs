@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static Program;
 using UnityEngine.UI;
 
 /// <summary>
@@ -43,13 +44,6 @@ public static class CodeScene
         Engine.Step();
         w.password.SetCodeLenght(codeLength);
         return w;
-    }
-
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child.AddComponent<T>();
     }
 
     public static void Run(string[] args)

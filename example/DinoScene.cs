@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using static Program;
 
 /// <summary>
 /// The triceratops runner: a seeded game, one move a second from the command line
@@ -98,13 +99,6 @@ public static class DinoScene
             }
             return true;
         };
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
     }
 
     public static void Run(string[] args)

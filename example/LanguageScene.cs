@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using I2.Loc;
 using UnityEngine;
+using static Program;
 using UnityEngine.UI;
 
 /// <summary>
@@ -84,13 +85,6 @@ public static class LanguageScene
         w.enabler.isDisable_He = true;
         w.enabler.isDisable_CZ = true;
         return w;
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
     }
 
     /// <summary>Four toggles named as the controller expects, in one toggle group: turning one on turns the others off.</summary>

@@ -24,6 +24,19 @@ public static class Program
         { "ui", UiScene.Run },
     };
 
+    /// <summary>A new object under a parent, as a scene's hierarchy holds it.</summary>
+    public static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+
+    public static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        return Child(parent, name).AddComponent<T>();
+    }
+
     public static int Main(string[] args)
     {
         if (args.Length == 0 || !scenes.ContainsKey(args[0]))

@@ -4,6 +4,7 @@ using System.Threading;
 using BestHTTP;
 using I2.Loc;
 using UnityEngine;
+using static Program;
 using UnityEngine.UI;
 
 /// <summary>
@@ -60,7 +61,7 @@ public static class SurveyScene
         s.minusText = Child<InputField>(w.window, "Disadvantages");
         s.commentText = Child<InputField>(w.window, "Comment");
         s.surveyButton = w.surveyButton;
-        s.resultLayer = Node(w.window, "ResultLayer");
+        s.resultLayer = Child(w.window, "ResultLayer");
         s.loadingInfo = Child<Text>(s.resultLayer, "Loading").gameObject;
         s.successInfo = Child<Text>(s.resultLayer, "Success").gameObject;
         s.errorInfo = Child<Text>(s.resultLayer, "Error").gameObject;
@@ -71,18 +72,6 @@ public static class SurveyScene
         w.send.onClick.AddListener(s.SendSurvey);
         open.onClick.AddListener(() => { w.window.SetActive(true); s.PrepareToOpenSurvey(); });
         return w;
-    }
-
-    static GameObject Node(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        return Node(parent, name).AddComponent<T>();
     }
 
     static StarObject[] Stars(GameObject window, string name, out Button[] buttons, Action<GameObject> onTap)

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using BestHTTP;
 using UnityEngine;
+using static Program;
 using UnityEngine.UI;
 
 /// <summary>
@@ -45,13 +46,6 @@ public static class UpdateScene
         w.check.forceUpdate.SetActive(false);
         w.check.lightUpdate.SetActive(false);
         return w;
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
     }
 
     /// <summary>Verifies the network and runs frames until the check's request is answered and read.</summary>
