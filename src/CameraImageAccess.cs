@@ -27,6 +27,7 @@ public class CameraImageAccess : MonoBehaviour
 		frame.Apply();
 		RenderTexture.active = previous;
 		rt.Release();
+		Destroy(rt);
 
 		// The target's quad keeps its longer side 1, as in TargetBehaviour.getInfo.
 		float targetAspect = size.x / size.y;
@@ -48,6 +49,7 @@ public class CameraImageAccess : MonoBehaviour
 			}
 		}
 		tex.Apply();
+		Destroy(frame);
 		return tex;
 	}
 }

@@ -15,9 +15,9 @@ public class FPSDisplay : MonoBehaviour
 	}
 	void Update(){
 		dtList.RemoveAt(0);
-		// Dividing by timeScale shows the real frame time even when game time is slowed or sped
-		// up.
-		dtList.Add(Time.deltaTime/Time.timeScale);
+		// The unscaled time is the real frame time even when game time is slowed, sped up or
+		// stopped.
+		dtList.Add(Time.unscaledDeltaTime);
 	}
 	void OnGUI()
 	{

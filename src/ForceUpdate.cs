@@ -91,6 +91,10 @@ public class ForceUpdate : MonoBehaviour {
 		// Waits until the request finishes before reading the response.
 		yield return StartCoroutine (request);
 
+		// No answer, or an error status, leaves the check without a result.
+		if (request.Response == null || !request.Response.IsSuccess)
+			yield break;
+
 		jsonText = request.Response.DataAsText;
 
 		applicationInfo = JsonUtility.FromJson<ApplicationInfo> (jsonText);

@@ -17,11 +17,15 @@ public class LocalizationEnabler : MonoBehaviour {
 	/// </summary>
 	void Start () {
 		// The current language is applied now and again on every localize event.
-		I2.Loc.LocalizationManager.OnLocalizeEvent += ()=>LocalizationWasChanged ();
+		I2.Loc.LocalizationManager.OnLocalizeEvent += LocalizationWasChanged;
         if (objectToDisable == null) {
             objectToDisable = gameObject;
         }
         LocalizationWasChanged ();
+	}
+
+	void OnDestroy () {
+		I2.Loc.LocalizationManager.OnLocalizeEvent -= LocalizationWasChanged;
 	}
 
 	/// <summary>

@@ -74,6 +74,14 @@ public class PhotoController : MonoBehaviour {
 		screenName = "ZalneTix_"+ System.DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss");
 		Rect screenArea = new Rect(0.0f, 0.0f, Screen.width, Screen.height);
 
+		// The previous photo's texture, and the panel's sprite made from it, are released first.
+		if (textureScreenShot != null)
+		{
+			Image photoImage = panelPhoto.GetComponent<Image>();
+			if (photoImage.sprite != null && photoImage.sprite.texture == textureScreenShot)
+				Destroy(photoImage.sprite);
+			Destroy(textureScreenShot);
+		}
         textureScreenShot = new Texture2D((int)screenArea.width, (int)screenArea.height, TextureFormat.RGB24, false);
 		textureScreenShot.ReadPixels(screenArea, 0, 0);
 		textureScreenShot.Apply();

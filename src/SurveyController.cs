@@ -83,6 +83,7 @@ public class SurveyController : MonoBehaviour
 
         //Рекомендует по умолчанию!!!
         isYouReccomendIt = true;
+        yesToogle.isOn = true;
 
         titleOfTastyStars.color = defaultTitleColor;
         titleOfAppStars.color = defaultTitleColor;
@@ -197,7 +198,7 @@ public class SurveyController : MonoBehaviour
     public void onSurveyWasSended (HTTPRequest request, HTTPResponse response)
     {
         //Все удачно!!!
-        if (request.State == HTTPRequestStates.Finished)
+        if (request.State == HTTPRequestStates.Finished && response.IsSuccess)
         {
             //Показываем, что опрос будет больше не нужен!!!
             SPlayerPrefs.SetInt("IsSurveyComplete", 1);

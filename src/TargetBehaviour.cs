@@ -73,10 +73,11 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
 
 
   /// <summary>
-  /// Static, so every page shares one prefab cache of two instances; any TargetBehaviour's
-  /// OnDestroy clears it for all of them.
+  /// Static, so every page shares one prefab cache of two instances; the OnDestroy of the last
+  /// initialized TargetBehaviour clears it.
   /// </summary>
   private static TargetPrefabsLoader prefabsLoader;
+  private static int initializedTargets;
 
   /// <summary>
   /// Seconds after a loss during which a re-found page reuses the existing scene instead of
@@ -200,16 +201,17 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
         }
         
         initialized = true;
+        initializedTargets++;
         pageName = gameObject.name;
 	}
 
   /// <summary>
-  /// Destroying any single target drops the shared cache without destroying its instances; the next
-  /// target to wake creates a fresh loader.
+  /// Destroying the last initialized target drops the shared cache without destroying its instances;
+  /// the next target to wake creates a fresh loader.
   /// </summary>
   private void OnDestroy()
   {
-    if(prefabsLoader != null)
+    if(initialized && --initializedTargets == 0 && prefabsLoader != null)
     {
       prefabsLoader.Destroy();
       prefabsLoader = null;
@@ -292,8 +294,9 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
                         if (Singleton<ComponentGetter>.Instance.btnCancel.gameObject != null)
                         {
                             Singleton<ComponentGetter>.Instance.btnCancel.gameObject.SetActive(true);
-                            // AddListener runs on every loss while previewing; CancelPreview and
-                            // OnApplicationPause remove all listeners again.
+                            // Removed first, so a loss after a find while previewing adds it once;
+                            // CancelPreview and OnApplicationPause remove all listeners again.
+                            Singleton<ComponentGetter>.Instance.btnCancel.onClick.RemoveListener(CancelPreview);
                             Singleton<ComponentGetter>.Instance.btnCancel.onClick.AddListener(CancelPreview);
                         }
                     }

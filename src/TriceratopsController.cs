@@ -272,6 +272,7 @@ public class TriceratopsController : BaseSceneController
 		anim.SetTrigger("idle");
 		isGame = false;
 		isRun = false;
+		generate = false;
 		isLeft = false; 
 		isRight = false;
 		isLeftRot = false; 

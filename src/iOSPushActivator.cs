@@ -1,4 +1,7 @@
 using UnityEngine;
+#if UNITY_IOS
+using UnityEngine.iOS;
+#endif
 
 public class iOSPushActivator : MonoBehaviour
 {

@@ -107,9 +107,25 @@ public class BundlesTests : EngineTest
     }
 
     [Fact]
-    public void SpeechClipIsPickedByLanguageAndPostfixOrNoneIsThere()
+    public void CacheLoadWithoutLoadingToMemoryKeepsTheCachedFile()
     {
-        BundlesScene.World w = BundlesScene.Build(server.Url, false);
+        Play();
+        lock (server.Requests) server.Requests.Clear();
+        AssetBundleDownloadFromHTTP download = new AssetBundleDownloadFromHTTP("pages", new HTTPRequest(new Uri(server.Url + "Android/pages")), false, true);
+        download.StartLoading();
+        while (download.Update()) Engine.Step();
+
+        Assert.Empty(Requests());
+        AssertCachedAsServed("pages");
+        Assert.Null(download.assetBundle);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void SpeechClipIsPickedByLanguageAndPostfixOrNoneIsThere(bool stream)
+    {
+        BundlesScene.World w = BundlesScene.Build(server.Url, stream);
         Engine.Step();
 
         Assert.Equal("cat_speech", LoadSpeech(w, "Russian", "en"));

@@ -141,6 +141,20 @@ public class PageTests : EngineTest
     }
 
     [Fact]
+    public void DestroyingOnePageKeepsTheSharedCacheForTheOthers()
+    {
+        World w = Build(40f);
+        Show(w, w.cat);
+        GameObject scene = w.cat.Scene;
+        Object.Destroy(w.bee.target.gameObject);
+        Engine.Step();
+        Show(w, w.dog);
+        Show(w, w.cat);
+        Assert.Empty(Engine.Exceptions);
+        Assert.Same(scene, w.cat.Scene);
+    }
+
+    [Fact]
     public void PageTexturesGoOnOwnMaterialCopiesAndRalsaroMaterialsAreClearedOnEviction()
     {
         World w = Build(40f);
@@ -205,9 +219,12 @@ public class PageTests : EngineTest
     public void CancelEndsThePreviewAndFindingAnotherPageEndsItToo()
     {
         World w = Preview(out Page cat);
-        Engine.Run(65f);
+        cat.target.SetStatus(S.TRACKED);
+        Engine.Step();
+        cat.target.SetStatus(S.NOT_FOUND);
+        Engine.Run(65.5f);
         w.getter.btnCancel.onClick.Invoke();
-        var e = Analytics.events.Last();
+        var e = Assert.Single(Analytics.events, x => x.name == "Unlock Book");
         Assert.Equal(("Unlock Book", "Cat"), (e.name, (string)e.data["Page name"]));
         Assert.Equal(1.05f, (float)e.data["Use time"], 2);
         Assert.False(cat.Scene.activeSelf || w.getter.btnCancel.gameObject.activeSelf);

@@ -68,6 +68,11 @@ public class PhotoTests : EngineTest
         w.photo.CancelFull();
         Assert.True(w.Tracking);
         Assert.False(w.panelPhoto.activeSelf);
+        Texture2D first = PhotoController.textureScreenShot;
+        w.photo.TakeScreenshoot();
+        Engine.Run(0.4f, 0.05f);
+        Assert.True(first == null);
+        Assert.Same(PhotoController.textureScreenShot, w.panelPhoto.GetComponent<UnityEngine.UI.Image>().sprite.texture);
         w.photo.Exit();
         Assert.Equal("MainMenu", Application.loadedLevelName);
     }

@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using BestHTTP;
 using I2.Loc;
 using UnityEngine;
@@ -66,9 +70,11 @@ public class SurveyTests : EngineTest
         Assert.Equal(3, s.tasteStarsCount);
         Assert.Equal(new[] { true, true, true, false, false }, Array.ConvertAll(s.tastyStars, x => x.actStar.activeSelf));
         s.plusText.text = "crisp";
+        w.yes.isOn = false;
         w.Open();
         Assert.Equal(0, s.tasteStarsCount);
         Assert.Equal("", s.plusText.text);
+        Assert.True(w.yes.isOn && s.isYouReccomendIt);
         Assert.DoesNotContain(s.tastyStars, x => x.actStar.activeSelf);
 
         w.tastyStars[3].onClick.Invoke();
@@ -126,5 +132,26 @@ public class SurveyTests : EngineTest
         Assert.False(s.successInfo.activeSelf);
         Assert.Equal(-1, SPlayerPrefs.GetInt("IsSurveyComplete", -1));
         Assert.Empty(server.Surveys);
+
+        TcpListener failing = new TcpListener(IPAddress.Loopback, 0);
+        failing.Start();
+        Thread answer = new Thread(() =>
+        {
+            using (TcpClient client = failing.AcceptTcpClient())
+            {
+                byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 500 Internal Server Error\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                if (client.GetStream().Read(new byte[65536], 0, 65536) > 0)
+                    client.GetStream().Write(reply, 0, reply.Length);
+            }
+        });
+        answer.Start();
+        HTTPManager.Proxy = new HTTPProxy(new Uri("http://127.0.0.1:" + ((IPEndPoint)failing.LocalEndpoint).Port));
+        w.send.onClick.Invoke();
+        SurveyScene.WaitForReplies();
+        answer.Join();
+        failing.Stop();
+        Assert.True(s.errorInfo.activeSelf);
+        Assert.False(s.successInfo.activeSelf || s.loadingInfo.activeSelf);
+        Assert.Equal(-1, SPlayerPrefs.GetInt("IsSurveyComplete", -1));
     }
 }

@@ -72,6 +72,6 @@ public class UpdateTests : EngineTest
         UpdateScene.World w = Check("1.2", 1.2f);
         Assert.False(w.check.updateWindow.activeSelf || w.check.forceUpdate.activeSelf || w.check.lightUpdate.activeSelf);
         Assert.False(SPlayerPrefs.HasKey("UserKnownVersion"));
-        Assert.Equal(1, server.Requests.Count);
+        Assert.Single(server.Requests);
     }
 }

@@ -180,6 +180,8 @@ namespace AssetBundles
                             request = null;
                         }
                     }
+                    else
+                        m_LoadingComplete = true;
                     break;
             }
         }
@@ -200,7 +202,7 @@ namespace AssetBundles
 
                 // An unreadable cached file is discarded and the bundle is fetched from the
                 // network instead.
-                if(bundle == null)
+                if(bundle == null && m_IsNeedLoadToMemory)
                 {
                     SPlayerPrefs.DeleteKey(bundleName + "hash");
                     File.Delete(filePath);
@@ -225,6 +227,8 @@ namespace AssetBundles
                     UnityEngine.Debug.LogWarning(errMsg + "URL: " + m_Url);
 
                     // On a server error no assetBundle is assigned.
+                    m_HTTPRequest.Dispose();
+                    m_HTTPRequest = null;
                     return;
                 }
 
@@ -366,7 +370,8 @@ namespace AssetBundles
 
                 SPlayerPrefs.Save();
 
-                operationProgress = (float)SPlayerPrefs.GetInt(m_Url + "DownloadProgress") / (float)SPlayerPrefs.GetInt(m_Url + "DownloadLength");
+                if(SPlayerPrefs.HasKey(m_Url + "DownloadLength"))
+                    operationProgress = (float)SPlayerPrefs.GetInt(m_Url + "DownloadProgress") / (float)SPlayerPrefs.GetInt(m_Url + "DownloadLength");
             }
         }
 
