@@ -115,7 +115,7 @@ public static class LanguageScene
         GameObject go = Child(controller.gameObject, name);
         LanguageTrigger trigger = go.AddComponent<LanguageTrigger>();
         trigger.imagePlace = go.AddComponent<Image>();
-        trigger.langCzntroller = controller;
+        trigger.langController = controller;
         go.AddComponent<Button>().onClick.AddListener(trigger.ChangeLanguage);
         return trigger;
     }

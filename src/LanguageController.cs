@@ -39,9 +39,9 @@ public class LanguageController : MonoBehaviour
     }
 
     // Вызывается триггером выбора языка
-    public void ChangeLanguage (LanguageStruct langController)
+    public void ChangeLanguage (LanguageStruct selectedLanguage)
     {
-        LocalizationManager.CurrentLanguage = langController.language;
+        LocalizationManager.CurrentLanguage = selectedLanguage.language;
         // Rebuild after switching so the former current flag moves into the other slots.
         PrepareTriggers();
         languageSelectWindow.SetActive(false);

@@ -7,7 +7,7 @@ public class LanguageTrigger : MonoBehaviour
     public string languageToSet; //код языка на которой он меняется
     public Image imagePlace; //ссылка на место для флага
     public LanguageStruct linkedLanguage;
-    public LanguageController langCzntroller;
+    public LanguageController langController;
 
     // Пользователь нажал на переключение на другой язык!
     // Меняем язык через LanguageController!!!
@@ -15,7 +15,7 @@ public class LanguageTrigger : MonoBehaviour
     {
         // Sends the language last given to SetLanguageToTrigger, so the flag shown and the
         // language chosen always match.
-        langCzntroller.ChangeLanguage(linkedLanguage);
+        langController.ChangeLanguage(linkedLanguage);
     }
 
     // Устанавливаем триггеру параметры нового языка

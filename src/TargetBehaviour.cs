@@ -387,7 +387,7 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
     {
        GameObject templateOfObject=null;
        string prefabsBundleName = Singleton<DLCContentManager>.Instance.currentPrefabsBundle;
-       if (!prefabsLoader.isPrefabCahced(prefabNameInBundle))
+       if (!prefabsLoader.isPrefabCached(prefabNameInBundle))
        {
             if (Singleton<DLCContentManager>.Instance.IsBundleLoadedInMemory(prefabsBundleName))
             {
@@ -764,7 +764,7 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
         float targetAspect = (targetSize.x/targetSize.y);
         // Four corners plus the centre at index 4.
         Vector2[] screenSpaceCorners = new Vector2[5];
-        Vector3[] worldSpaceCorners = new Vector3[5];
+        Vector3[] cameraSpaceCorners = new Vector3[5];
         Vector4[] corners_4D = new Vector4[5];
 
         corners_4D[0] = new Vector4( -0.5f, 0,  -0.5f, 1.0f); 
@@ -822,14 +822,13 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
           // visible rect below spans -1 to 1 on both axes.
           corner_2D /= (corner_2D.w);
           screenSpaceCorners[i] = new Vector2(corner_2D.x, corner_2D.y);
-          // Despite its name, this point is in camera space.
-          Vector4 cornerWorld_3D = (tMtx)*corners_4D[i];
-          cornerWorld_3D /= (cornerWorld_3D.w);
-          worldSpaceCorners[i] = new Vector3(cornerWorld_3D.x, cornerWorld_3D.y, cornerWorld_3D.z);
+          Vector4 cornerCamera_3D = (tMtx)*corners_4D[i];
+          cornerCamera_3D /= (cornerCamera_3D.w);
+          cameraSpaceCorners[i] = new Vector3(cornerCamera_3D.x, cornerCamera_3D.y, cornerCamera_3D.z);
         }
 
         // Two triangles sharing corners 1 and 2 make up the quad, so their sum is its screen area.
-        float threeAndOnerTriangle  = 0.5f*Mathf.Abs(    ( screenSpaceCorners[ 0 ].x - screenSpaceCorners[ 2 ].x) 
+        float threeAndOneTriangle   = 0.5f*Mathf.Abs(    ( screenSpaceCorners[ 0 ].x - screenSpaceCorners[ 2 ].x) 
                                                     *  (  screenSpaceCorners[ 1 ].y - screenSpaceCorners[ 2 ].y)
                                                     -  (  screenSpaceCorners[ 0 ].y - screenSpaceCorners[ 2 ].y)
                                                     *  (  screenSpaceCorners[ 1 ].x - screenSpaceCorners[ 2 ].x));
@@ -845,13 +844,13 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
         result.screenSpaceCenter = screenSpaceCorners[4];
         for ( int i = 0; i < TargetPosInfo.CornerCount; ++i )
           result.screenSpaceCorners[i] = screenSpaceCorners[i];
-        result.upVector     = (worldSpaceCorners[3] - worldSpaceCorners[0]).normalized;
-        result.normalVector = Vector3.Cross( worldSpaceCorners[1] - worldSpaceCorners[0], 
-                                             worldSpaceCorners[2] - worldSpaceCorners[0] ).normalized;
+        result.upVector     = (cameraSpaceCorners[3] - cameraSpaceCorners[0]).normalized;
+        result.normalVector = Vector3.Cross( cameraSpaceCorners[1] - cameraSpaceCorners[0], 
+                                             cameraSpaceCorners[2] - cameraSpaceCorners[0] ).normalized;
         result.diffAngle = 180 - Vector3.Angle(result.normalVector, new  Vector3(0.0f,0.0f,-1.0f));
         // The NDC screen spans 2 x 2 = 4, so this is the fraction of screen covered, e.g. 0.01
         // means 1%.
-        result.screenSpacePart = (threeAndOnerTriangle + threeAndTwoTriangle) / 4.0f;
+        result.screenSpacePart = (threeAndOneTriangle + threeAndTwoTriangle) / 4.0f;
         result.fitsIntoTheScreen = visibleScreenSpace.Contains(screenSpaceCorners[0]) && visibleScreenSpace.Contains(screenSpaceCorners[1])
                                  && visibleScreenSpace.Contains(screenSpaceCorners[2]) && visibleScreenSpace.Contains(screenSpaceCorners[3]);
       }
@@ -866,7 +865,7 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
 }
 
 /// <summary>
-/// Provides caching for loaded GubjectObject;
+/// Provides caching for loaded GameObject;
 /// </summary>
 public class TargetPrefabsLoader: UnityEngine.Object
 {
@@ -929,7 +928,7 @@ public class TargetPrefabsLoader: UnityEngine.Object
       cache.Clear();
     }
 
-    public bool isPrefabCahced(string path)
+    public bool isPrefabCached(string path)
     {
       Node node = new Node(){ Path = path, GObject = null };
       int index = cache.IndexOf(node);
@@ -941,7 +940,7 @@ public class TargetPrefabsLoader: UnityEngine.Object
       {
         return false;
       }
-    }//isPrefabCahced
+    }//isPrefabCached
 
     public GameObject Load(string path, bool isLoadFromBundle=false, GameObject template = null)
     {
