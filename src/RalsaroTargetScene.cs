@@ -20,12 +20,7 @@ public class RalsaroTargetScene : AbstractTargetScene
 
 	public override void ClearMainTexture ()
 	{
-		Texture _prevTexture = null;
-
 		currentTexture = null;
-
-		if (colBockMaterials.Length > 0)
-			_prevTexture = 	colBockMaterials [0].mainTexture;
 
 		foreach (Material mat in colBockMaterials)
 			mat.mainTexture = null;

@@ -530,7 +530,6 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler {
     targetDetector.SetTargetBounds(TargetPosInfo.Default(), false);
     targetDetector.StartScan();
     prefabLoading = false;
-        prefabLoading = false;
   }//LoadAndSpawnPrefab function
   
     /// <summary>
@@ -965,7 +964,7 @@ public class TargetPrefabsLoader: UnityEngine.Object
       GameObject instance = null;
       if (isLoadFromBundle)
       {
-        instance = (Instantiate(template));
+        instance = Instantiate(template);
       }
       else 
       {
@@ -1028,9 +1027,7 @@ public class TargetPrefabsLoader: UnityEngine.Object
         }
         return cache[cache.Count - 1].GObject;
       }
-      GameObject instance = null;
-      
-      instance = GameObject.Instantiate<GameObject>(prefabObject);
+      GameObject instance = GameObject.Instantiate<GameObject>(prefabObject);
       
       if (instance == null)
       {

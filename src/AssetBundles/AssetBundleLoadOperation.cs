@@ -113,7 +113,7 @@ namespace AssetBundles
 
                 // Resumed progress, for example 300000 of 1200000 bytes, shows 0.25.
                 if(SPlayerPrefs.HasKey(m_Url + "DownloadLength"))
-                    operationProgress = (float)SPlayerPrefs.GetInt(m_Url + "DownloadProgress") / (float)SPlayerPrefs.GetInt(m_Url + "DownloadLength");
+                    operationProgress = (float)SPlayerPrefs.GetInt(m_Url + "DownloadProgress") / SPlayerPrefs.GetInt(m_Url + "DownloadLength");
 
                 m_Response = m_HTTPRequest.Response;
                 m_HTTPRequest.UseStreaming = true;
@@ -371,7 +371,7 @@ namespace AssetBundles
                 SPlayerPrefs.Save();
 
                 if(SPlayerPrefs.HasKey(m_Url + "DownloadLength"))
-                    operationProgress = (float)SPlayerPrefs.GetInt(m_Url + "DownloadProgress") / (float)SPlayerPrefs.GetInt(m_Url + "DownloadLength");
+                    operationProgress = (float)SPlayerPrefs.GetInt(m_Url + "DownloadProgress") / SPlayerPrefs.GetInt(m_Url + "DownloadLength");
             }
         }
 
