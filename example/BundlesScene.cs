@@ -11,7 +11,7 @@ using UnityEngine;
 using Vuforia;
 
 /// <summary>
-/// Job `bundles`: a page whose prefab is in the server's "pages" bundle and whose speech clip is in its "speech" bundle.
+/// Downloadable content: a page whose prefab is in the server's "pages" bundle and whose speech clip is in its "speech" bundle.
 /// `bundles <server url> [stream] [broken]`: broken spoils the cached speech bundle first; stream streams the downloads
 /// and cuts the network after the first fragment of a bundle larger than one.
 /// `bundles content <folder> [pages padding KB]` writes a content folder whose pages bundle is padded that much.

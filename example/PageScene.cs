@@ -9,7 +9,7 @@ using Vuforia;
 using S = Vuforia.TrackableBehaviour.Status;
 
 /// <summary>
-/// Job `page`: the AR camera looks down at a 29.7 x 21 page lying at PageAt; the camera frame's colours encode their
+/// The AR page: the AR camera looks down at a 29.7 x 21 page lying at PageAt; the camera frame's colours encode their
 /// place in the frame (red = x, green = y). The host reports each page's tracking status as the tracker would.
 /// `page [distance] [tilt degrees] [preview [drag x] [drag y] [pinch scale]]`
 /// </summary>

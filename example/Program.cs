@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// The host that does the engine's part: builds a scene in code for a job, runs the frame loop and
+/// The host that does the engine's part: builds each scene in code, runs the frame loop and
 /// acts as the player. `dotnet run --project example -- scene [inputs...]`.
 /// </summary>
 public static class Program
